@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
+{
+    private static T instance;
+
+    public static T Instance
+    {
+        get
+        {
+            // Cached after the first successful lookup; a failed lookup is retried on every later
+            // access.
+            if (instance == null)
+            {
+                instance = (T)FindObjectOfType(typeof(T));
+
+                if (instance == null)
+                {
+                    Debug.LogError(typeof(T) + "is nothing");
+                }
+            }
+
+            return instance;
+        }
+    }
+}
