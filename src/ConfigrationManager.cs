@@ -8,7 +8,7 @@ using UnityEngine;
 using DG.Tweening;
 
 // コンフィグレーションに関する管理
-public class ConfigrationManager : SingletonMonoBehaviour<ConfigrationManager>, ISetupBoolUI, ISetupStringIDUI
+public class ConfigrationManager : SingletonMonoBehaviour<ConfigrationManager>, ISetupBoolUI, ISetupStringIDUI, ISetupFloatUI
 {
 	// マスター音量
 	public enum VolumeType
@@ -670,6 +670,21 @@ public class ConfigrationManager : SingletonMonoBehaviour<ConfigrationManager>, 
 			// 設定を適用
 			ApplySettings();
 		}
+	}
+
+	//
+	// 音量 UI向けのIF（indexはVolumeType）
+	//
+	// Get
+	public float GetFloatData(int index)
+	{
+		return GetVolume((ConfigrationManager.VolumeType)index);
+	}
+
+	// Set
+	public void UpdateFloatData(int index, float data)
+	{
+		SetVolume((ConfigrationManager.VolumeType)index, data);
 	}
 
 	//

@@ -10,7 +10,7 @@ public static class DebugLogger
 	[Conditional("UNITY_EDITOR")]
 	public static void Log(object o)
 	{
-		Debug.Log(o);
+		UnityEngine.Debug.Log(o);
 	}
 
 	/// <summary>
@@ -20,6 +20,6 @@ public static class DebugLogger
 	[RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
 	static void DebugLogSetting()
 	{
-		Debug.unityLogger.logEnabled = false;
+		UnityEngine.Debug.unityLogger.logEnabled = false;
 	}
 }

@@ -1436,7 +1436,7 @@ public class GameScriptManager : MonoBehaviour
 			if (keys.Length >= 3) {
 				int n = FormuraVariables(keys[1]);
 				for(int i = 0; i < n; i ++){
-					GameObject obj = FindGameObject(keys[2+i]);
+					GameObject obj = FindAll(keys[2+i]);
 					ShowObject(obj, true);
 				}
 			}

@@ -723,6 +723,18 @@ public class MessageWindowValueList
 			info._effectParams [0] = 32;	// 移動ピクセル数
 			info._effectParams [1] = 0;
 			break;
+		case MessageWindowManager.EffectStyle.FadeAlpha:
+			info._effectParams [0] = 32;	// フレーム数
+			info._effectParams [1] = info._effectParams [0];
+			if (info._effectActive)
+			{
+				_textWindow.color = Color.clear;
+			}
+			break;
+		case MessageWindowManager.EffectStyle.FadeAlphaHide:
+			info._effectParams [0] = 32;	// フレーム数
+			info._effectParams [1] = 0;
+			break;
 		}
 		_effectInfos.Add (info);
 		return _effectInfos.Count;
@@ -783,6 +795,21 @@ public class MessageWindowValueList
 					} else {
 						info._effectStyle = MessageWindowManager.EffectStyle.Off;
 						_textWindow.color = Color.clear;
+					}
+					break;
+
+				case MessageWindowManager.EffectStyle.FadeAlpha:
+				case MessageWindowManager.EffectStyle.FadeAlphaHide:
+					// The MoveToUp fades without the move: FadeAlpha counts down to the default
+					// color, FadeAlphaHide counts up to clear.
+					bool hide = info._effectStyle == MessageWindowManager.EffectStyle.FadeAlphaHide;
+					if (hide ? info._effectParams [1] < info._effectParams [0] : info._effectParams [1] > 0) {
+						info._effectParams [1] += hide ? 1 : -1;
+						float fade = 1.0f - (float)info._effectParams [1] / (float)info._effectParams [0];
+						_textWindow.color = new Color (_defaultColor.r, _defaultColor.g, _defaultColor.b, fade);
+					} else {
+						info._effectStyle = MessageWindowManager.EffectStyle.Off;
+						_textWindow.color = hide ? Color.clear : _defaultColor;
 					}
 					break;
 				}

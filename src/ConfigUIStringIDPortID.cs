@@ -1,0 +1,7 @@
+/// <summary>
+/// The index that a string ID UI binder (DropdownEx) passes to ConfigrationManager.
+/// </summary>
+public enum ConfigUIStringIDPortID
+{
+	Resolution = 0,
+}
