@@ -23,9 +23,10 @@ public static class Game
 	}
 
 	/// <summary>A new start of the player on the same data and save folders.</summary>
-	public static void Restart()
+	public static void Restart(System.Action beforeScene = null)
 	{
 		Player.Start(Data, Save);
+		beforeScene?.Invoke();
 		Scene.Build();
 		Player.Step();
 		Player.Step();
@@ -53,6 +54,14 @@ public static class Game
 
 	public static GameScriptManager Script => Get<GameScriptManager>("MainLoop");
 	public static string Screen => Player.Render();
+
+	/// <summary>An integer variable of the running script.</summary>
+	public static int Var(string name)
+	{
+		var table = (System.Collections.Generic.Dictionary<string, int>)typeof(GameScriptManager)
+			.GetField("_varsTables", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Script);
+		return table.TryGetValue(name, out int v) ? v : int.MinValue;
+	}
 	public static void Click(string name) => Player.Pointer(Find(name), "click");
 	public static void Run(params string[] commands)
 	{
