@@ -59,8 +59,8 @@ namespace UnityEngine
 		{
 			anisotropicFiltering = AnisotropicFiltering.Disable;
 			antiAliasing = 0;
-			vSyncCount = 1;
-			shadows = ShadowQuality.All;
+			vSyncCount = 0;
+			shadows = ShadowQuality.Disable;
 			masterTextureLimit = 0;
 		}
 	}

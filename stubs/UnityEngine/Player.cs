@@ -70,11 +70,11 @@ namespace UnityEngine
 			QualitySettings.Reset();
 			UI.Selectable.s_selected = null;
 			Debug.unityLogger.logEnabled = true;
-			// The stand-in display: its modes, the desktop and a 1280x720 window.
+			// The stand-in display: its modes, the desktop and a 1024x768 window.
 			SetDisplay(new[] { Mode(1280, 720, 60), Mode(1366, 768, 60), Mode(1600, 900, 60), Mode(1920, 1080, 30),
 				Mode(1920, 1080, 60), Mode(1024, 768, 60), Mode(1920, 1200, 60) }, Mode(1920, 1080, 60), 40);
 			ShowWindow(window, 9);
-			Screen.SetResolution(1280, 720, false);
+			Screen.SetResolution(1024, 768, false);
 			RunInitializeOnLoadMethods();
 		}
 
