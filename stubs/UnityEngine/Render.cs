@@ -60,7 +60,8 @@ namespace UnityEngine
 				case Text t:
 					return "Text \"" + t.text.Replace("\n", "\\n") + "\" color " + t.color + " font " + Name(t.font) + " " + t.fontSize + Place(t);
 				case Image i:
-					return "Image " + Name(i.sprite) + " color " + i.color + Place(i);
+					string floats = i.m_Material != null ? i.m_Material.Floats : "";
+					return "Image " + Name(i.sprite) + " color " + i.color + Place(i) + (floats.Length > 0 ? " material " + floats : "");
 				case RawImage r:
 					return "RawImage " + Name(r.texture) + (r.texture is MovieTexture m && m.isPlaying ? " playing" : "") + " color " + r.color + Place(r);
 				case Button _:
