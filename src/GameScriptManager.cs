@@ -1261,8 +1261,8 @@ public class GameScriptManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// "true" and "on" are accepted in any case. Anything else must parse as an integer, or
-	/// int.Parse throws.
+	/// "true" and "on" are accepted in any case. Anything else is true only as an integer above 0,
+	/// so "off" and "false" are false.
 	/// </summary>
 	private bool IsStringTrue(string key)
 	{
@@ -1272,7 +1272,8 @@ public class GameScriptManager : MonoBehaviour
 		if(key.Equals("on", System.StringComparison.OrdinalIgnoreCase)) {
 			return true;
 		}
-		if(int.Parse(key) > 0) {
+		int value;
+		if(int.TryParse(key, out value) && value > 0) {
 			return true;
 		}
 		return false;
