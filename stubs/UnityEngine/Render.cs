@@ -49,7 +49,7 @@ namespace UnityEngine
 
 		static string Describe(Component c)
 		{
-			if (c is Behaviour b && !b.enabled) return null;
+			if (c is Behaviour b && !b.enabled && !(c is VideoPlayer)) return null;
 			switch (c)
 			{
 				case Camera cam:
@@ -84,7 +84,7 @@ namespace UnityEngine
 					return sounds.Count == 0 ? null : "AudioSource volume " + Mathf.Format(a.volume) + ": " + string.Join(", ", sounds);
 				case VideoPlayer v:
 					return v.clip == null ? null : "VideoPlayer " + v.clip.name + " frame " + v.frame + "/" + v.frameCount
-						+ (v.isPlaying ? " playing" : v.isPrepared ? " prepared" : " preparing");
+						+ (v.isPlaying ? " playing" : v.isPrepared ? " prepared" : " preparing") + (v.enabled ? "" : " paused");
 			}
 			return null;
 		}
