@@ -25,6 +25,19 @@ ShowObject Menu2
 	}
 
 	[Fact]
+	public void LocalScriptBesideTheDataFolderWinsAndAMissingScriptDoesNothing()
+	{
+		Game.Start("ShowObject Menu2\n");
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Game.Data, "..", "main.txt"), "ShowObject Menu1\n");
+		Game.Restart();
+		Assert.True(Game.FindAll("Canvas/Menu1").activeSelf);
+		Assert.False(Game.FindAll("Canvas/Menu2").activeSelf);
+		Assert.True(Game.Script.StartMainScript("missing", true));
+		Player.Wait(0.1f);
+		Assert.Empty(Player.errors);
+	}
+
+	[Fact]
 	public void LoopsJumpsWaitsAndStringFunctions()
 	{
 		Game.Start(@"

@@ -139,7 +139,6 @@ namespace UnityEngine
 			m_floats = new Dictionary<string, float>(source.m_floats);
 		}
 		public void SetFloat(string property, float value) => m_floats[property] = value;
-		public float GetFloat(string property) => m_floats.TryGetValue(property, out float v) ? v : 0f;
 		internal string Floats => string.Join(" ", m_floats.Select(p => p.Key + "=" + Mathf.Format(p.Value)));
 	}
 

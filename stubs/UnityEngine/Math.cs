@@ -75,7 +75,6 @@ namespace UnityEngine
 		public int width;
 		public int height;
 		public int refreshRate;
-		public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
 	}
 
 	public static class Mathf
