@@ -121,7 +121,6 @@ namespace UnityEngine.UI
 	{
 		public Color m_Color = Color.white;
 		public Material m_Material;
-		public bool raycastTarget = true;
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public virtual Material material
