@@ -7,9 +7,9 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-	public enum LogBehaviour { Default, Verbose, ErrorsOnly }
+	public enum LogBehaviour { ErrorsOnly }
 	public enum LoopType { Restart, Yoyo }
-	public enum RotateMode { Fast, FastBeyond360 }
+	public enum RotateMode { Fast }
 	public enum Ease
 	{
 		Unset, Linear,
@@ -33,12 +33,8 @@ namespace DG.Tweening
 		internal int createdFrame;
 		float m_position;
 
-		/// <summary>The length of one loop, or of all loops (endless is infinity).</summary>
-		public float Duration(bool includeLoops = true)
-		{
-			if (!includeLoops) return duration;
-			return loops < 0 ? float.PositiveInfinity : duration * loops;
-		}
+		/// <summary>The length of all loops (endless is infinity).</summary>
+		public float Duration() => loops < 0 ? float.PositiveInfinity : duration * loops;
 
 		internal abstract void Startup();
 		internal abstract void Goto(float loopTime);
@@ -263,8 +259,8 @@ namespace DG.Tweening
 			}, new Vector3(end, 0, 0), duration));
 		}
 
-		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
-			DOTween.Add(new Tweener(target, () => target.position, v => target.position = v, endValue, duration) { snapping = snapping });
+		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration) =>
+			DOTween.Add(new Tweener(target, () => target.position, v => target.position = v, endValue, duration));
 
 		public static Tweener DOMoveX(this Transform target, float endValue, float duration) =>
 			Axis(target, endValue, duration, p => p.x, (p, x) => new Vector3(x, p.y, p.z));

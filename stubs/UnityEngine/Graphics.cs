@@ -7,10 +7,10 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-	public enum CursorMode { Auto, ForceSoftware }
+	public enum CameraClearFlags { Skybox = 1, Depth = 3 }
+	public enum CursorMode { Auto }
 	public enum ShadowQuality { Disable, HardOnly, All }
-	public enum AnisotropicFiltering { Disable, Enable, ForceEnable }
+	public enum AnisotropicFiltering { Disable, Enable }
 
 	public class Camera : Behaviour
 	{
@@ -114,11 +114,7 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-			new Sprite { texture = texture, rect = rect, name = texture.name };
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture.name };
 	}
 
 	public class Font : Object
@@ -163,7 +159,6 @@ namespace UnityEngine
 
 	public class SpriteRenderer : Renderer
 	{
-		public Sprite sprite;
 		public Color color = Color.white;
 	}
 
@@ -230,7 +225,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Video
 {
-	public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
+	public enum VideoRenderMode { RenderTexture }
 
 	/// <summary>A placeholder clip: a name, a number of frames, a frame rate and a size.</summary>
 	public class VideoClip : Object
@@ -276,8 +271,6 @@ namespace UnityEngine.Video
 		public bool isPlaying { get; private set; }
 		public ulong frameCount => clip != null ? clip.frameCount : 0;
 		public float frameRate => clip != null ? (float)clip.frameRate : 0f;
-		public uint width => clip != null ? clip.width : 0;
-		public uint height => clip != null ? clip.height : 0;
 
 		public long frame
 		{

@@ -72,8 +72,6 @@ namespace UnityEngine
 					return "Slider " + Mathf.Format(s.value) + " of " + Mathf.Format(s.minValue) + ".." + Mathf.Format(s.maxValue);
 				case Dropdown d:
 					return "Dropdown " + d.value + " [" + string.Join(" | ", d.options.Select(o => o.text)) + "]";
-				case SpriteRenderer sr:
-					return sr.enabled ? "SpriteRenderer " + Name(sr.sprite) + " color " + sr.color + Place(sr) : null;
 				case Renderer mr:
 					Texture tex = mr.sharedMaterial.mainTexture;
 					return mr.enabled ? "MeshRenderer texture " + Name(tex) + (tex is MovieTexture mt && mt.isPlaying ? " playing" : "") + Place(mr) : null;

@@ -185,7 +185,6 @@ namespace UnityEngine.UI
 	public class Selectable : UIBehaviour
 	{
 		internal static Selectable s_selected;
-		public bool interactable = true;
 		public void Select() => s_selected = this;
 	}
 
@@ -196,7 +195,7 @@ namespace UnityEngine.UI
 
 		public void OnPointerClick(PointerEventData eventData)
 		{
-			if (interactable) onClick.Invoke();
+			onClick.Invoke();
 		}
 	}
 
@@ -219,7 +218,7 @@ namespace UnityEngine.UI
 
 		public void OnPointerClick(PointerEventData eventData)
 		{
-			if (interactable) isOn = !isOn;
+			isOn = !isOn;
 		}
 	}
 

@@ -10,7 +10,6 @@ typedef struct { int left, top, right, bottom; } RECT;
 #define SPI_GETWORKAREA 0x0030
 #define SW_MAXIMIZE 3
 #define SW_MINIMIZE 6
-#define SW_RESTORE 9
 
 static RECT window = { 0, 0, 1280, 720 };
 static RECT workArea = { 0, 0, 1920, 1040 };
@@ -54,7 +53,7 @@ int IsIconic(void *hWnd)
 	return hWnd && iconic;
 }
 
-/* SW_MINIMIZE, SW_MAXIMIZE and SW_RESTORE; returns whether the window was visible before. */
+/* SW_MINIMIZE, SW_MAXIMIZE or any other (restore); returns whether the window was visible before. */
 int ShowWindow(void *hWnd, int cmd)
 {
 	if (!hWnd) {
