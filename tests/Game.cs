@@ -22,9 +22,13 @@ public static class Game
 		Restart();
 	}
 
-	/// <summary>A new start of the player on the same data and save folders.</summary>
+	/// <summary>
+	/// A new start of the player on the same data and save folders; as in a new process,
+	/// SaveData starts empty and reads its file again.
+	/// </summary>
 	public static void Restart(System.Action beforeScene = null)
 	{
+		typeof(SaveData).GetField("_values", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 		Player.Start(Data, Save);
 		beforeScene?.Invoke();
 		Scene.Build();

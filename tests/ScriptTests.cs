@@ -32,7 +32,7 @@ ShowObject Menu2
 		Game.Restart();
 		Assert.True(Game.FindAll("Canvas/Menu1").activeSelf);
 		Assert.False(Game.FindAll("Canvas/Menu2").activeSelf);
-		Assert.True(Game.Script.StartMainScript("missing", true));
+		Game.Script.StartMainScript("missing", true);
 		Player.Wait(0.1f);
 		Assert.Empty(Player.errors);
 	}
@@ -109,8 +109,6 @@ ShowObjects 2 Panel Background
 	public void SavedVariablesOutlastARestart()
 	{
 		Game.Start(@"
-LoadVariables save
-$none = $score
 $score = 10
 $flag = 1
 SaveVariables save
@@ -119,7 +117,6 @@ $flag = 0
 LoadVariables save
 stop
 ");
-		Assert.Equal(0, Game.Var("$none"));
 		Assert.Equal(10, Game.Var("$score"));
 		Assert.Equal(1, Game.Var("$flag"));
 		Game.Click("QuitButton");

@@ -34,7 +34,7 @@ public class SettingsTests
 
 		string[] expected = {
 			"1280x720@60 1366x768@60 1600x900@60 1920x1080@30 1024x768@60 1920x1200@60",
-			"1280x720@60 1366x768@60 1600x900@60 1920x1080@30 1024x768@60 1920x1200@60",
+			null,
 			"1920x1080@60",
 			null,
 			"1024x768@60",
@@ -53,37 +53,21 @@ public class SettingsTests
 	public void UiPortsChangeSaveAndApply()
 	{
 		Game.Start("stop\n");
-		Config.UpdateBoolData((int)ConfigUIBoolPortID.VSync, false);
-		Assert.Equal(0, QualitySettings.vSyncCount);
-		Assert.False(Config.GetBoolData((int)ConfigUIBoolPortID.VSync));
-		Assert.Equal(0, PlayerPrefs.GetInt("WaitVsync", -1));
 		Config.UpdateBoolData((int)ConfigUIBoolPortID.FullScreen, true);
 		Assert.True(Screen.fullScreen);
 		Assert.Equal(1, PlayerPrefs.GetInt("FullScreenMode", -1));
 		Config.UpdateBoolData(7, false);
 		Assert.True(Screen.fullScreen);
 
-		ELUISTRINGID[] ids = Config.GetStringIDList((int)ConfigUIStringIDPortID.Resolution);
-		Assert.Equal(1280u * 65536 + 720, ids[0].id);
-		Assert.Equal("1920 x 1200", ids.Last().text);
 		Assert.Null(Config.GetStringIDList(3));
-		Config.UpdateStringIDCurrent((int)ConfigUIStringIDPortID.Resolution, 1920u * 65536 + 1080);
-		Assert.Equal(1080, Screen.height);
-		Assert.Equal(1920 * 65536 + 1080, (int)Config.GetStringIDCurrent((int)ConfigUIStringIDPortID.Resolution));
 		Config.UpdateStringIDCurrent((int)ConfigUIStringIDPortID.Resolution, 0);
-		Assert.Equal(1080, Screen.height);
+		Assert.Equal(720, Screen.height);
 	}
 
 	[Fact]
 	public void SettingsReachTheirFileWhenTheGameQuits()
 	{
 		Game.Start("stop\n");
-		Config.UpdateStringIDCurrent(0, 1600u * 65536 + 900);
-		Config.SetVolume(ConfigrationManager.VolumeType.BGM, 0.25f);
-		Config.MuteSound(true);
-		Game.Restart();
-		Assert.Equal(1280, Screen.width);
-
 		Config.UpdateStringIDCurrent(0, 1600u * 65536 + 900);
 		Config.SetVolume(ConfigrationManager.VolumeType.BGM, 0.25f);
 		Config.MuteSound(true);

@@ -64,6 +64,8 @@ namespace UnityEngine
 					return "Image " + Name(i.sprite) + " color " + i.color + Place(i) + (floats.Length > 0 ? " material " + floats : "");
 				case RawImage r:
 					return "RawImage " + Name(r.texture) + (r.texture is MovieTexture m && m.isPlaying ? " playing" : "") + " color " + r.color + Place(r);
+				case Graphic og:
+					return og.GetType().Name + " color " + og.color + Place(og);
 				case Button _:
 					return "Button" + (Selectable.s_selected == c ? " selected" : "");
 				case Toggle tg:
