@@ -17,11 +17,14 @@ public static class Scene
 		camera.transform.position = new Vector3(0, 1, -10);
 		camera.AddComponent<Camera>();
 
+		// Built inactive, so that Awake sees the fields as an Inspector would have set them.
 		GameObject settings = new GameObject("Settings");
-		settings.AddComponent<ConfigrationManager>();
+		settings.SetActive(false);
+		settings.AddComponent<ConfigrationManager>().autoAdjustWindowWorkArea = true;
 		ELSoundManager sound = settings.AddComponent<ELSoundManager>();
 		sound.soundEffects = new[] { Clip("se_ok", 0.5f) };
 		sound.systemSounds = new[] { Clip("system_beep", 0.3f) };
+		settings.SetActive(true);
 
 		GameObject canvas = Ui("Canvas", null, 0, 0, 1280, 720);
 		canvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1280, 720);
@@ -128,10 +131,12 @@ public static class Scene
 		single.AddComponent<Pauser>();
 		Player.RegisterAsset("prefab/EventMovie", single);
 
+		// Its images fill it, at the size main.txt gives it (the stand-in has no stretching anchors).
 		GameObject twin = Prefab("EventMovieDouble", null);
 		foreach (string name in new[] { "Image1", "Image2" })
 		{
 			GameObject image = Prefab(name, twin);
+			image.GetComponent<RectTransform>().sizeDelta = new Vector2(160, 90);
 			image.AddComponent<RawImage>();
 			image.AddComponent<VideoPlayer>();
 		}

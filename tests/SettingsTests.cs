@@ -106,7 +106,6 @@ public class SettingsTests
 	public void WorkAreaAdjustClampsOnlyAWindowThatDoesNotFit()
 	{
 		Game.Start("stop\n");
-		Config.autoAdjustWindowWorkArea = true;
 		Config.UpdateStringIDCurrent(0, 1920u * 65536 + 1200);
 		Assert.Equal(1200, Window().bottom);
 		Player.Wait(0.1f);
