@@ -14,12 +14,13 @@ public static class DebugLogger
 	}
 
 	/// <summary>
-	/// Runs before the first scene loads and turns the Unity logger off, silencing Log calls as
-	/// well.
+	/// Runs before the first scene loads and, outside the editor, turns the Unity logger off.
 	/// </summary>
 	[RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
 	static void DebugLogSetting()
 	{
+#if !UNITY_EDITOR
 		UnityEngine.Debug.unityLogger.logEnabled = false;
+#endif
 	}
 }

@@ -9,8 +9,8 @@ public interface ISetupBoolUI
 
 public interface ISetupIntUI
 {
-	bool GetIntData(int index);
-	void UpdateIntData(int index, bool data);
+	int GetIntData(int index);
+	void UpdateIntData(int index, int data);
 }
 
 public interface ISetupFloatUI
