@@ -421,8 +421,8 @@ public class GameScriptManager : MonoBehaviour
 				break;
 			case '%':
 				// Modulo works on rounded integers. For example, 7.4 % 2.6 becomes 7 % 3, which
-				// gives 1.
-				Calc(numbers, os, i, (num1, num2) => RoundNum(num1) % RoundNum(num2));
+				// gives 1. Modulo by zero yields 0, as division does.
+				Calc(numbers, os, i, (num1, num2) => RoundNum(num2) == 0 ? 0 : RoundNum(num1) % RoundNum(num2));
 				break;
 			default:
 				i++;
@@ -695,8 +695,8 @@ public class GameScriptManager : MonoBehaviour
 	/// </summary>
 	private int LetVariables(string line)
 	{
-		// Splitting on "=" also splits "==" inside a function call. The pieces after keys[1] are
-		// rejoined for that case.
+		// Splitting on "=" also splits "==" inside the right-hand side, so rhs and a function call
+		// take everything after the first "=".
 		string[] keys = line.Split('=');
 		if(keys.Length < 2) {
 			return 0;
@@ -709,7 +709,7 @@ public class GameScriptManager : MonoBehaviour
 			// "$name[] =" reads the following lines up to one starting with "]" as array items.
 			return LetArrays(left, _srcIndex);
 		}
-		string rhs = keys[1].Trim(tab);
+		string rhs = line.Substring(keys[0].Length + 1).Trim(tab);
 		if(rhs[0]>='a' && rhs[0]<='z' || rhs[0]>='A' && rhs[0]<='Z') {
 			string external = keys[1];
 			for(int i = 2; i < keys.Length; i++) {

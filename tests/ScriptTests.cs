@@ -84,6 +84,8 @@ goto -3
 	[InlineData("6 & 3 | 8 ^ 1", 11)]
 	[InlineData("'A' + 1 / 0", 65)]
 	[InlineData("5--1 - 2.4", 4)]
+	[InlineData("1 <= 2 == 1", 1)]
+	[InlineData("7 % 0 + 3", 3)]
 	public void ExpressionSyntax(string expression, int expected)
 	{
 		Game.Start("$r = " + expression + "\nstop\n");
