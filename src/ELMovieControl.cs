@@ -378,6 +378,7 @@ public class ELMovieControl : MonoBehaviour
                 {
                     _rawImage[i].texture = null;
                 }
+                Destroy(_renderTexture[i]);
                 _renderTexture[i] = null;
                 _videoClip[i] = null;
                 _isPlay[i] = false;

@@ -1060,8 +1060,8 @@ public class GameScriptManager : MonoBehaviour
 				y += pos.y;
 			}
 		}
-		// With no second prefab, double buffering falls back to single.
-		if(doubleBufferMode == MovieBufferType.Double &&  moviePrefab[1] == null) {
+		// With no prefab for its slot, double or serial buffering falls back to single.
+		if(doubleBufferMode != MovieBufferType.Single && ((int)doubleBufferMode >= moviePrefab.Length || moviePrefab[(int)doubleBufferMode] == null)) {
 			doubleBufferMode = MovieBufferType.Single;
 		}
 		int bufferNum = (int)doubleBufferMode;

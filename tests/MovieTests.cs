@@ -66,7 +66,7 @@ movie loop 0 0 10 10 double
 	[Fact]
 	public void ExclusiveMovieStopsTheOthers()
 	{
-		Game.Start("movie loop 0 0 10 10\nwait 0.5\nmovie intro 0 0 10 10 exclusive\n");
+		Game.Start("movie loop 0 0 10 10 serial\nwait 0.5\nmovie intro 0 0 10 10 exclusive\n");
 		Player.Wait(0.55f);
 		Assert.Equal(2, Count("EventMovie(Clone)"));
 		Player.Wait(0.2f);
@@ -112,9 +112,11 @@ movie all stop
 		Player.Step();
 		Assert.Null(GameObject.Find("Canvas/EventMovie(Clone)"));
 		Assert.Equal(1, Count("EventMovie(Clone)"));
+		Texture texture = Game.Get<RawImage>("Canvas/Panel/EventMovie(Clone)").texture;
 		Game.Script.GotoAndPlay("stop", null);
 		Player.Step();
 		Assert.Equal(0, Count("EventMovie(Clone)"));
+		Assert.True(texture == null);
 		Game.Script.GotoAndPlay("all", null);
 		Player.Step();
 		Assert.Equal(0, Count("EventMovie(Clone)"));
