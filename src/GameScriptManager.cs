@@ -1680,9 +1680,10 @@ public class GameScriptManager : MonoBehaviour
 				else {
 					FadeManager.FadeOut(-1, fadeType).Duration(tm).Delay(dl).onComplete(()=>Play());
 				}
+				_srcIndex++;
+				return true;
 			}
-			_srcIndex++;
-			return true;
+			break;
 		case 26:	// tween.
 			if( keys.Length >= 2) {
 				RunTween(keys);

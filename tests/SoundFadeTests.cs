@@ -64,6 +64,8 @@ fade in white 1 0.5
 HideObject Panel
 fade clip 0.3 0.1
 HideObject Menu1
+fade in
+HideObject Menu2
 ");
 		UnityEngine.UI.Image overlay = Game.Get<UnityEngine.UI.Image>("Canvas/Fade");
 		Player.Wait(0.25f);
@@ -84,6 +86,7 @@ HideObject Menu1
 		Assert.Equal(0f, overlay.color.a);
 		Assert.False(Game.FindAll("Canvas/Panel").activeSelf);
 		Assert.False(Game.FindAll("Canvas/Menu1").activeSelf);
+		Assert.False(Game.FindAll("Canvas/Menu2").activeSelf);
 		Assert.Contains("material _ClipX=0 _ClipY=0 _ClipSize=0.3 _ClipFeather=0.1", Game.Screen);
 	}
 }
