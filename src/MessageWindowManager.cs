@@ -156,7 +156,8 @@ public class MessageWindowManager : MonoBehaviour
 	{
 		TextAsset asset = Resources.Load (fname) as TextAsset;
 		char[] splitter = new char[2] { '\r', '\n' };
-		_multiSrcData = asset.text.Split (splitter, System.StringSplitOptions.RemoveEmptyEntries);
+		// A missing resource reads as an empty file.
+		_multiSrcData = (asset == null ? string.Empty : asset.text).Split (splitter, System.StringSplitOptions.RemoveEmptyEntries);
 		if(_multiSrcData.Length == 0)
 		{
 			// The field is set to null so that OnClick falls back to advancing every window.

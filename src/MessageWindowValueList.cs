@@ -510,7 +510,8 @@ public class MessageWindowValueList
 	{
 		if(_srcData != null)
 		{
-			if(_srcIndex < _srcData.Length)
+			// The last source line is done once its pages are all shown and typed out.
+			if(_srcIndex < _srcData.Length || _currentSpeedCount >= 0 || _message != null && _currentLine < _message.Length)
 			{
 				return false;
 			}

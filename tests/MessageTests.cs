@@ -71,7 +71,7 @@ font 0 defaultColor
 	public void ShowMessageTypesPagesAndScrolls()
 	{
 		string longText = string.Join(" ", System.Linq.Enumerable.Repeat("This sentence fills the box.", 12));
-		Game.Start("ShowMessage talk\nstop\n", "talk",
+		Game.Start("ShowMessage missing\nShowMessage talk\nstop\n", "book", longText, "talk",
 			"Text\tName\tFace\tWindow\nHello there.\tAlice\tface/alice\t0\n" + longText + "\tBob\tface/bob\t0\nOne\\nTwo\\nThree\\nFour\\nFive\tCarol\t\t1\n");
 		Text text = WindowText("MessageWindow");
 		Assert.Equal("Alice", Game.Get<Text>("Canvas/MessageWindow/Name").text);
@@ -102,6 +102,13 @@ font 0 defaultColor
 		Assert.StartsWith("Two \nThree \nF", scroll.text);
 		Player.Wait(0.5f);
 		Assert.Equal("Three \nFour \nFive", scroll.text);
+
+		// A loaded file's last line still shows all its pages.
+		Game.Get<MessageWindowManager>("MainLoop").ShowMessageWindow(0, "book");
+		Game.Click("MessageWindow/ClipArea");
+		Game.Click("MessageWindow/ClipArea");
+		Game.Click("MessageWindow/ClipArea");
+		Assert.Equal(longText.Substring(83 * 3), text.text);
 	}
 
 	[Fact]
