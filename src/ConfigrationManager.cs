@@ -29,8 +29,7 @@ public class ConfigrationManager : SingletonMonoBehaviour<ConfigrationManager>, 
 	public enum ScreenMode
 	{
 		/// <summary>
-		/// Stored as an int, and UpdateBoolData converts a bool to 0 or 1, so these two values must
-		/// stay 0 and 1.
+		/// Stored as an int under the pref key FullScreenMode, so the values must stay 0 and 1.
 		/// </summary>
 		Windowed = 0,		// UnityEngine.FullScreenMode.Windowed
 		FullScreen
@@ -220,8 +219,6 @@ public class ConfigrationManager : SingletonMonoBehaviour<ConfigrationManager>, 
 	// Use this for initialization
 	void LoadSettings(bool apply)
 	{
-		Resolution currentResolution = Screen.currentResolution;
-
 		// The active window is captured once here; DelayResize later measures and moves this
 		// handle.
 		_hWnd = GetActiveWindow();
@@ -231,13 +228,13 @@ public class ConfigrationManager : SingletonMonoBehaviour<ConfigrationManager>, 
 		GetWindowRect(_hWnd, out rct);
 		// ディスクトップサイズ
 		RECT wkrct = new RECT();
-		SystemParametersInfo(0x0030, 0, out wkrct, 0);
+		SystemParametersInfo((uint)Const.SPI_GETWORKAREA, 0, out wkrct, 0);
 
 		// 表示モード
 		_currentScreenMode = (ConfigrationManager.ScreenMode)System.Enum.ToObject(typeof(ConfigrationManager.ScreenMode), PlayerPrefs.GetInt("FullScreenMode", ( int )this.screenMode));
 		// 現在の解像度
-		_currentWidth = ( int )PlayerPrefs.GetInt("ScreenWidth", this.defaultWidth);
-		_currentHeight = ( int )PlayerPrefs.GetInt("ScreenHeight", this.defaultHeight);
+		_currentWidth = PlayerPrefs.GetInt("ScreenWidth", this.defaultWidth);
+		_currentHeight = PlayerPrefs.GetInt("ScreenHeight", this.defaultHeight);
 		// 解像度制限
 		_resolutionLimit = (ConfigrationManager.RESOLUTIONLIMIT)System.Enum.ToObject(typeof(ConfigrationManager.RESOLUTIONLIMIT), PlayerPrefs.GetInt("ResolutionLimit", (int)this.resolutionLimit));
 		// 異方性フィルタのON/OFF
@@ -304,7 +301,7 @@ public class ConfigrationManager : SingletonMonoBehaviour<ConfigrationManager>, 
 		PlayerPrefs.SetInt("EnableAnisoFilter", _enableAnisoFilter ? 1 : 0);
 
 		// VSync待ちON/OFF
-		PlayerPrefs.SetInt("WaitVsync",(int) ( _waitVsync ? 1 : 0 ));
+		PlayerPrefs.SetInt("WaitVsync", _waitVsync ? 1 : 0);
 
 		// アンチエイリアスの品質
 		PlayerPrefs.SetInt("AntiAliasQuality", (int)_antiAliasQuality);
@@ -382,7 +379,7 @@ public class ConfigrationManager : SingletonMonoBehaviour<ConfigrationManager>, 
 		QualitySettings.anisotropicFiltering = _enableAnisoFilter ? AnisotropicFiltering.Enable : AnisotropicFiltering.Disable;
 		// Off gives 0; otherwise 1 << n, e.g. x4 (value 2) gives 4 samples.
 		QualitySettings.antiAliasing = _antiAliasQuality == ConfigAntiAliasQuality.Off ? 0 : 1 << (int)_antiAliasQuality;
-		QualitySettings.vSyncCount = (int)( _waitVsync ? 1 : 0 );
+		QualitySettings.vSyncCount = _waitVsync ? 1 : 0;
 		QualitySettings.shadows = GetShadowQuality();
 		QualitySettings.masterTextureLimit = (int)_textureQuality;
 
@@ -401,7 +398,7 @@ public class ConfigrationManager : SingletonMonoBehaviour<ConfigrationManager>, 
 
 			// Orthographic size is half the view height in units: 720 / (128 * 2) = 2.8125, so one
 			// unit covers 128 pixels.
-			float orthographicSize = (float)_currentHeight / (pixelsPerUnit * 2.0f);
+			float orthographicSize = _currentHeight / (pixelsPerUnit * 2.0f);
 			camera.orthographicSize = orthographicSize;
 		}
 
@@ -434,7 +431,7 @@ public class ConfigrationManager : SingletonMonoBehaviour<ConfigrationManager>, 
 			RECT wkrct = new RECT();
 			// Work area of the primary monitor without the taskbar; windows on other monitors are
 			// still measured against it.
-			SystemParametersInfo(0x0030, 0, out wkrct, 0);
+			SystemParametersInfo((uint)Const.SPI_GETWORKAREA, 0, out wkrct, 0);
 			int wkwidth = wkrct.right - wkrct.left;
 			int wkheight = wkrct.bottom - wkrct.top;
 
@@ -466,7 +463,7 @@ public class ConfigrationManager : SingletonMonoBehaviour<ConfigrationManager>, 
 	{
 		// A height of 0 gives Infinity (passes Wide only) or, with width 0, NaN, which passes only
 		// NoLimit.
-		float aspect = ( float )width / ( float )height;
+		float aspect = ( float )width / height;
 
 		return CheckResolution(aspect, limit);
 	}
@@ -654,8 +651,7 @@ public class ConfigrationManager : SingletonMonoBehaviour<ConfigrationManager>, 
 				_waitVsync = data;
 				break;
 			case ConfigUIBoolPortID.FullScreen:
-				// Relies on Windowed being 0 and FullScreen being 1.
-				_currentScreenMode = ( ConfigrationManager.ScreenMode )( data ? 1 : 0 );
+				_currentScreenMode = data ? ScreenMode.FullScreen : ScreenMode.Windowed;
 				break;
 			default:
 				updated = false;
