@@ -199,8 +199,7 @@ public class GameScriptManager : MonoBehaviour
 		string filePath = Application.dataPath + "/../" + fname + ".txt";
 		if(System.IO.File.Exists(filePath))
 		{
-        	string dataStr = System.IO.File.ReadAllText(filePath);
-			return dataStr;
+        	return System.IO.File.ReadAllText(filePath);
     	}
 		return string.Empty;
 	}
@@ -339,8 +338,7 @@ public class GameScriptManager : MonoBehaviour
 
 	private double FormuraVariablesDouble(string text)
 	{
-		double d = Eval(text);
-		return d;
+		return Eval(text);
 	}
 
 	// 算術評価.
@@ -355,9 +353,7 @@ public class GameScriptManager : MonoBehaviour
 		Node node = Parse(convertedFormula);
 
 		// 木を走査する.
-		double numResult = Eval(node);
-
-		return numResult;
+		return Eval(node);
 	}
 
 	// 算術評価補助メソッド. 渡された文字が数値かどうか判定.
@@ -837,8 +833,7 @@ public class GameScriptManager : MonoBehaviour
 				_stringArrays.Add(v, array);
 			}
 		}
-		int skip = index - _srcIndex;
-		return skip;
+		return index - _srcIndex;
 	}
 
 	private void ShowObject(GameObject obj, bool show)
@@ -1088,9 +1083,6 @@ public class GameScriptManager : MonoBehaviour
 		if(movieName == "all") {
 			foreach(MovieData data in _movieData) {
 				if(skipMovie == null || skipMovie != data) {
-					bool isPlaying = data.IsPlay();
-					bool isReady = data.IsReady();
-					string play_status = isPlaying ? "playing." : isReady ? "ready." : "stopped.";
 					if(data.IsPlay() || data.IsReady()) {
 						if(pause_only) {
 							if (data.IsPause()) {
@@ -1168,9 +1160,7 @@ public class GameScriptManager : MonoBehaviour
 	/// </summary>
 	private void CleanMovieList()
 	{
-		int before = _movieData.Count;
 		_movieData.RemoveAll(n => n.IsRemoveReady());
-		int after = _movieData.Count;
 	}
 	
 	/// <summary>
@@ -1320,9 +1310,6 @@ public class GameScriptManager : MonoBehaviour
 			ELMovieControl play = _movieData[i].GetControl();
 			if(play) {
 				VideoPlayer vp = play.videoPlayer;	
-				bool isPlaying = play.IsPlay();
-				bool isReady = play.IsReady();
-				string play_status = isPlaying ? "playing." : isReady ? "ready." : "stopped.";
 				if(mode == 1) {
 					vp.Pause();
 					vp.StepForward();
@@ -1864,7 +1851,7 @@ public class GameScriptManager : MonoBehaviour
 		/// </summary>
 		public bool Open(GameScriptManager man, string movieName, GameObject prefab, MovieBufferType doubleBufferMode)
 		{
-			_movieObject = GameObject.Instantiate(prefab) as GameObject;
+			_movieObject = GameObject.Instantiate(prefab);
 			if(_movieObject != null) {
 				_movieControl = _movieObject.GetComponent<ELMovieControl>();
 				if(_movieControl != null) {
