@@ -92,7 +92,7 @@ public class GameScriptManager : MonoBehaviour
 	{
 		// Always returns true. Loading happens a frame later, so a missing script is not reported
 		// here.
-		StartCoroutine(StartMainScript2(fname, localFile, 1));
+		StartCoroutine(StartMainScriptAfterFrames(fname, localFile, 1));
 		return true;
 	}
 
@@ -100,7 +100,7 @@ public class GameScriptManager : MonoBehaviour
 	/// Waits the given number of frames before Load and Play, so that scene objects have finished
 	/// their own Start first.
 	/// </summary>
-	private IEnumerator StartMainScript2(string fname, bool localFile, int waitFrames)
+	private IEnumerator StartMainScriptAfterFrames(string fname, bool localFile, int waitFrames)
 	{
 		for(int i=0; i < waitFrames; i++) {
 			yield return null;
@@ -1330,10 +1330,10 @@ public class GameScriptManager : MonoBehaviour
 	
 	public void QuitGame()
 	{
-		Invoke("QuitGame2", 0.5f);
+		Invoke("QuitApplication", 0.5f);
 	}
 
-	private void QuitGame2()
+	private void QuitApplication()
 	{
 		Application.Quit();
 	}

@@ -134,9 +134,9 @@ public class MessageWindowManager : MonoBehaviour
 			bool finished = false;
 			finished = windows[_workIndex].NextLine();
 			if (finished) {
-				string text2 = GetSrcLine();
-				if (text2!=null && text2.Length > 0) {
-					SplitTextOut (text2);
+				string line = GetSrcLine();
+				if (line!=null && line.Length > 0) {
+					SplitTextOut (line);
 				}
 			}
 		}
