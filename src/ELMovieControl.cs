@@ -628,15 +628,12 @@ public class ELMovieControl : MonoBehaviour
 
     IEnumerator RewindCheck(int index)
     {
-        float check_time = Time.realtimeSinceStartup;
         while (true) {
             yield return new WaitForSeconds(0.01f);
             if(_videoPlayer[index].frame == 0) {
                 break;
             }
         }
-        float check_time2 = Time.realtimeSinceStartup - check_time;
-        
     }
 
     void Update()

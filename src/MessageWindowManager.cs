@@ -131,8 +131,7 @@ public class MessageWindowManager : MonoBehaviour
 		}
 		else
 		{
-			bool finished = false;
-			finished = windows[_workIndex].NextLine();
+			bool finished = windows[_workIndex].NextLine();
 			if (finished) {
 				string line = GetSrcLine();
 				if (line!=null && line.Length > 0) {

@@ -222,7 +222,6 @@ public class MessageWindowValueList
 		text = text.TrimEnd(new char[]{'\n'});
 		text = text.Replace (@"\n", " \n");
 		// まずははウインドウサイズの制限を無し
-		int lastLength = text.Length;
 		TextGenerator textGen = new TextGenerator();
 		RectTransform rectTransform = _textWindow.GetComponent<RectTransform>();
 		// The first pass measures at the box's own size. `lines` is how many lines fit on one
@@ -773,7 +772,7 @@ public class MessageWindowValueList
 							Vector3 basePos = new Vector3 (_defaultPosition.x, _defaultPosition.y - info._effectParams [1], _defaultPosition.z);
 							this.window.transform.position = basePos;
 						}
-						float alpha = 1.0f - (float)info._effectParams [1] / (float)info._effectParams [0];
+						float alpha = 1.0f - (float)info._effectParams [1] / info._effectParams [0];
 						_textWindow.color = new Color (_defaultColor.r, _defaultColor.g, _defaultColor.b, alpha);
 					} else {
 						info._effectStyle = MessageWindowManager.EffectStyle.Off;
@@ -791,7 +790,7 @@ public class MessageWindowValueList
 							Vector3 basePos = new Vector3 (_defaultPosition.x, _defaultPosition.y + info._effectParams [1], _defaultPosition.z);
 							this.window.transform.position = basePos;
 						}
-						float alpha = 1.0f - (float)info._effectParams [1] / (float)info._effectParams [0];
+						float alpha = 1.0f - (float)info._effectParams [1] / info._effectParams [0];
 						_textWindow.color = new Color (_defaultColor.r, _defaultColor.g, _defaultColor.b, alpha);
 					} else {
 						info._effectStyle = MessageWindowManager.EffectStyle.Off;
@@ -806,7 +805,7 @@ public class MessageWindowValueList
 					bool hide = info._effectStyle == MessageWindowManager.EffectStyle.FadeAlphaHide;
 					if (hide ? info._effectParams [1] < info._effectParams [0] : info._effectParams [1] > 0) {
 						info._effectParams [1] += hide ? 1 : -1;
-						float fade = 1.0f - (float)info._effectParams [1] / (float)info._effectParams [0];
+						float fade = 1.0f - (float)info._effectParams [1] / info._effectParams [0];
 						_textWindow.color = new Color (_defaultColor.r, _defaultColor.g, _defaultColor.b, fade);
 					} else {
 						info._effectStyle = MessageWindowManager.EffectStyle.Off;
